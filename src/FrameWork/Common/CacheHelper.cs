@@ -90,6 +90,17 @@ namespace DotNet.Framework.Common {
         /// <param name="key">键名</param>
         /// <param name="value">保存的对象</param>
         /// <param name="dependency">此缓存项的文件或缓存键依赖项</param>
+        public static void Insert(string key, object value, CacheDependency dependency) {
+            // No time-based expiry; the item stays until its dependency changes or it is removed.
+            Insert(key, value, dependency, Cache.NoAbsoluteExpiration, CacheItemPriority.Normal, null);
+        }
+
+        /// <summary>
+        /// 将项添加或插入到 Cache 中，并替换同一键名的 Cache 项。
+        /// </summary>
+        /// <param name="key">键名</param>
+        /// <param name="value">保存的对象</param>
+        /// <param name="dependency">此缓存项的文件或缓存键依赖项</param>
         /// <param name="expirationDate">与缓存项相关的时间</param>
         /// <param name="priority">该项相对于存储在“缓存”中的其他项的相对优先级</param>
         /// <param name="callback">删除缓存项时要调用的委托</param>
