@@ -32,7 +32,7 @@ namespace DotNet.Framework.Common
         /// Matches arithmetic between placeholders, or between a placeholder and a number; when it
         /// matches, Compute evaluates the cell text after substitution.
         /// </summary>
-        private static string cal_flag_reg = @"((\$|#)(\+|\-|\*|/)(\$|#))|([0-9]+\.?[0-9]*(\+|\-|\*/)(\$|#))|((\$|#)(\+|\-|\*/)[0-9]+\.?[0-9]*)";
+        private static string cal_flag_reg = @"((\$|#)(\+|\-|\*|/)(\$|#))|([0-9]+\.?[0-9]*(\+|\-|\*|/)(\$|#))|((\$|#)(\+|\-|\*|/)[0-9]+\.?[0-9]*)";
 
         private static string count_flag_reg = @"#count#";
 
