@@ -9,16 +9,22 @@ using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace DotNet.Framework.Common.Tests {
-    public class ExcelHelperExTests : IDisposable {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "/";
+    /// <summary>
+    /// A new folder for each test, removed after it; dir ends with a separator.
+    /// </summary>
+    public abstract class TempFolderTests : IDisposable {
+        protected readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "/";
 
-        public ExcelHelperExTests() {
+        protected TempFolderTests() {
             Directory.CreateDirectory(dir);
         }
 
         public void Dispose() {
             Directory.Delete(dir, true);
         }
+    }
+
+    public class ExcelHelperExTests : TempFolderTests {
 
         /// <summary>
         /// Writes a one-sheet workbook: a string starting with "=" is a formula, other strings are text,
@@ -128,16 +134,7 @@ namespace DotNet.Framework.Common.Tests {
         }
     }
 
-    public class ReportHelperTests : IDisposable {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "/";
-
-        public ReportHelperTests() {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose() {
-            Directory.Delete(dir, true);
-        }
+    public class ReportHelperTests : TempFolderTests {
 
         private static DataSet Data(int lines) {
             var ds = new DataSet();

@@ -97,24 +97,20 @@ namespace DotNet.Framework.Common.Tests {
         }
     }
 
-    public class CompressionHelperTests {
+    public class CompressionHelperTests : TempFolderTests {
         [Fact]
         public void CompressionPacksTheFolderContentsWithTheArchiver() {
+            // The tests' settings name the archiver as ./winrar, the stand-in copied beside the tests.
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dir, "in", "sub"));
             File.WriteAllText(Path.Combine(dir, "in", "a.txt"), "a");
             File.WriteAllText(Path.Combine(dir, "in", "sub", "b.txt"), "b");
-            try {
-                string archive = Path.Combine(dir, "out.rar");
-                Assert.NotEqual("", CompressionHelper.Compression(Path.Combine(dir, "in"), archive));
-                using(ZipArchive zip = ZipFile.OpenRead(archive)) {
-                    Assert.Equal(new[] { "a.txt", "sub/b.txt" }, zip.Entries.Select(e => e.FullName).Where(n => !n.EndsWith("/")).OrderBy(n => n));
-                }
-                Assert.Equal("", CompressionHelper.Compression("", archive));
-            } finally {
-                Directory.Delete(dir, true);
+            string archive = Path.Combine(dir, "out.rar");
+            Assert.NotEqual("", CompressionHelper.Compression(Path.Combine(dir, "in"), archive));
+            using(ZipArchive zip = ZipFile.OpenRead(archive)) {
+                Assert.Equal(new[] { "a.txt", "sub/b.txt" }, zip.Entries.Select(e => e.FullName).Where(n => !n.EndsWith("/")).OrderBy(n => n));
             }
+            Assert.Equal("", CompressionHelper.Compression("", archive));
         }
     }
 }
