@@ -152,13 +152,13 @@ namespace DotNet.Framework.Common.Tests {
             return ds;
         }
 
-        private HSSFWorkbook Export(int lines, int sheetSize, int rangeSize) {
+        private HSSFWorkbook Export(DataSet data, int sheetSize, int rangeSize) {
             string template = ExcelHelperExTests.Book(dir + "t.xls",
                 new object[] { "#customer#", "#date#", "#count#", "#sum(qty)#" },
                 new object[] { "No", "Product", "Qty", "Price", "Amount", "Double", "Day" },
                 new object[] { "$rowindex$", "$product$", "$qty$", "$price$", "$qty$*$price$", "$qty$*2", "$day$" });
             var config = new DataConfigOfReport { FileName = "out", SheetSize = sheetSize, RangeSize = rangeSize };
-            string result = ReportHelper.ExportReport(Data(lines), "order", new Dictionary<string, DataConfigOfReport> { { template, config } }, "rep", dir);
+            string result = ReportHelper.ExportReport(data, "order", new Dictionary<string, DataConfigOfReport> { { template, config } }, "rep", dir);
             Assert.Equal(@"|\rep\out.xls", result);
             using(FileStream fs = File.OpenRead(dir + "rep/out.xls")) {
                 return new HSSFWorkbook(fs);
@@ -172,7 +172,7 @@ namespace DotNet.Framework.Common.Tests {
 
         [Fact]
         public void ExportReportFillsTheTemplateWithTypedCells() {
-            ISheet sheet = Export(3, 0, 0).GetSheetAt(0);
+            ISheet sheet = Export(Data(3), 0, 0).GetSheetAt(0);
             Assert.Equal(new[] { "ACME", DateTime.Now.ToString("yyyy-MM-dd"), "3", "6" }, Texts(sheet, 0));
             Assert.Equal("Product", sheet.GetRow(1).GetCell(1).StringCellValue);
             for(int i = 1; i <= 3; i++) {
@@ -191,9 +191,12 @@ namespace DotNet.Framework.Common.Tests {
 
         [Fact]
         public void SheetSizeGivesASheetForEachPageWithItsOwnCountAndSum() {
-            HSSFWorkbook wb = Export(5, 2, 0);
+            DataSet data = Data(5);
+            // A value that is not a number counts as zero in the sum.
+            data.Tables["lines"].Rows[4]["Qty"] = DBNull.Value;
+            HSSFWorkbook wb = Export(data, 2, 0);
             Assert.Equal(3, wb.NumberOfSheets);
-            string[][] heads = { new[] { "2", "3" }, new[] { "2", "7" }, new[] { "1", "5" } };
+            string[][] heads = { new[] { "2", "3" }, new[] { "2", "7" }, new[] { "1", "0" } };
             for(int page = 0; page < 3; page++) {
                 ISheet sheet = wb.GetSheetAt(page);
                 Assert.Equal(heads[page], Texts(sheet, 0).Skip(2));
@@ -207,7 +210,7 @@ namespace DotNet.Framework.Common.Tests {
 
         [Fact]
         public void RangeSizeLeavesABlankBlockAfterEachRange() {
-            ISheet sheet = Export(5, 0, 2).GetSheetAt(0);
+            ISheet sheet = Export(Data(5), 0, 2).GetSheetAt(0);
             string[] products = Enumerable.Range(2, 7).Select(i => Texts(sheet, i)[1]).ToArray();
             Assert.Equal(new[] { "p1", "p2", "", "p3", "p4", "", "p5" }, products);
             Assert.All(Texts(sheet, 4), text => Assert.Equal("", text));
