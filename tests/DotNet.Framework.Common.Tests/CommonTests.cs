@@ -22,16 +22,11 @@ namespace DotNet.Framework.Common.Tests {
         }
     }
 
-    public class ConfigLoaderTests {
+    public class ConfigLoaderTests : TempFolderTests {
         [Fact]
         public void LoadReadsTheFileAndFetchesNoExternalEntity() {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            File.WriteAllText(path, "<!DOCTYPE a SYSTEM \"http://127.0.0.1:9/none.dtd\"><a><b>1</b></a>");
-            try {
-                Assert.Equal("1", ConfigLoader.Load(path).SelectSingleNode("/a/b").InnerText);
-            } finally {
-                File.Delete(path);
-            }
+            File.WriteAllText(dir + "a.xml", "<!DOCTYPE a SYSTEM \"http://127.0.0.1:9/none.dtd\"><a><b>1</b></a>");
+            Assert.Equal("1", ConfigLoader.Load(dir + "a.xml").SelectSingleNode("/a/b").InnerText);
         }
     }
 
