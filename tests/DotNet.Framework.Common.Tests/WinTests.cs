@@ -14,7 +14,7 @@ namespace DotNet.Framework.Common.Tests {
     /// Opens each dialog on a thread of its own and answers it as a person would, with xdotool on the
     /// display that xvfb-run gives.
     /// </summary>
-    public class DialogHelperTests {
+    public class DialogHelperTests : TempFolderTests {
         private static bool Xdotool(string args) {
             using(Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false })) {
                 if(!p.WaitForExit(20000)) {
@@ -61,26 +61,20 @@ namespace DotNet.Framework.Common.Tests {
             return result;
         }
 
-        private static string TempFile() {
-            string path = Path.GetTempFileName();
-            File.Move(path, path + ".txt");
-            return path + ".txt";
-        }
-
         [Fact]
         public void GetFileNameFromDialogGivesTheChosenPathOrEmpty() {
-            string file = TempFile();
+            string file = dir + "one.txt";
+            File.WriteAllText(file, "");
             Assert.Equal(file, Answer(() => DialogHelper.GetFileNameFromDialog("Open one"), "Open one", file));
             Assert.Equal("", Answer(() => DialogHelper.GetFileNameFromDialog("Open text", "Text (*.txt)|*.txt"), "Open text", null));
-            File.Delete(file);
         }
 
         [Fact]
         public void GetFileNamesFromDialogGivesTheChosenPathsOrOneEmpty() {
-            string file = TempFile();
+            string file = dir + "some.txt";
+            File.WriteAllText(file, "");
             Assert.Equal(new[] { file }, Answer(() => DialogHelper.GetFileNamesFromDialog("Open some", "Text (*.txt)|*.txt"), "Open some", file));
             Assert.Equal(new[] { "" }, Answer(() => DialogHelper.GetFileNamesFromDialog("Open many"), "Open many", null));
-            File.Delete(file);
         }
 
         /// <summary>
