@@ -65,21 +65,25 @@ namespace DotNet.Framework.Common.Tests {
             Assert.Equal("12", dt.Rows[1]["Total"]);
         }
 
-        [Fact]
-        public void ChkEmptySkipsBlankHeadersAndDropsRowsWithAnEmptyFirstCell() {
-            string file = Book(dir + "in.xls",
-                new object[] { "Name", "Qty", "" },
-                new object[] { "a", 1 },
-                new object[] { "", 2 },
+        [Theory]
+        [InlineData(".xls")]
+        [InlineData(".xlsx")]
+        public void ChkEmptySkipsBlankHeadersAndDropsRowsWithAnEmptyFirstCell(string ext) {
+            string file = Book(dir + "in" + ext,
+                new object[] { "Name", "", "Qty", "" },
+                new object[] { "a", "x", 1 },
+                new object[] { "", "y", 2 },
                 null,
-                new object[] { "c", 3 });
+                new object[0],
+                new object[] { "c", "z", 3 });
             DataTable all = ExcelHelperEx.Import(file, false, 0, 0, 1);
-            Assert.Equal(3, all.Columns.Count);
-            Assert.Equal(new[] { "a", "", "c" }, all.Rows.Cast<DataRow>().Select(r => r[0]));
+            Assert.Equal(4, all.Columns.Count);
+            Assert.Equal(new[] { "a", "", "", "c" }, all.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
 
             DataTable kept = ExcelHelperEx.Import(file, true, 0, 0, 1);
-            Assert.Equal(2, kept.Columns.Count);
+            Assert.Equal(new[] { "Name", "Qty" }, kept.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new[] { "a", "c" }, kept.Rows.Cast<DataRow>().Select(r => r["Name"]));
+            Assert.Equal(new[] { "1", "3" }, kept.Rows.Cast<DataRow>().Select(r => r["Qty"]));
         }
 
         [Fact]
@@ -131,6 +135,12 @@ namespace DotNet.Framework.Common.Tests {
                 Assert.Equal(style.Index, sheet.GetRow(i).GetCell(0).CellStyle.Index);
                 Assert.Equal(CellType.Numeric, sheet.GetRow(i).GetCell(1).CellType);
             }
+
+            // An insert position that holds no row, above one that does, gets a row.
+            sheet.CreateRow(6);
+            ExcelHelperEx.MyInsertRow(sheet, 5, 1, (HSSFRow)sheet.GetRow(0));
+            Assert.Equal(7, sheet.LastRowNum);
+            Assert.Equal(style.Index, sheet.GetRow(5).GetCell(0).CellStyle.Index);
         }
     }
 
@@ -160,9 +170,22 @@ namespace DotNet.Framework.Common.Tests {
             var config = new DataConfigOfReport { FileName = "out", SheetSize = sheetSize, RangeSize = rangeSize };
             string result = ReportHelper.ExportReport(data, "order", new Dictionary<string, DataConfigOfReport> { { template, config } }, "rep", dir);
             Assert.Equal(@"|\rep\out.xls", result);
-            using(FileStream fs = File.OpenRead(dir + "rep/out.xls")) {
-                return new HSSFWorkbook(fs);
+            return Read(dir + "rep/out.xls");
+        }
+
+        /// <summary>
+        /// Reads a written report, and checks that the file holds the workbook once.
+        /// </summary>
+        private static HSSFWorkbook Read(string path) {
+            HSSFWorkbook wb;
+            using(FileStream fs = File.OpenRead(path)) {
+                wb = new HSSFWorkbook(fs);
             }
+            using(var ms = new MemoryStream()) {
+                wb.Write(ms);
+                Assert.Equal(ms.ToArray().Length, new FileInfo(path).Length);
+            }
+            return wb;
         }
 
         private static string[] Texts(ISheet sheet, int row) {
@@ -185,8 +208,27 @@ namespace DotNet.Framework.Common.Tests {
                 Assert.Equal(2 * i, row.GetCell(5).NumericCellValue);
                 Assert.Equal(new DateTime(2026, 1, i), row.GetCell(6).DateCellValue);
                 Assert.Equal("yyyy-MM-dd", row.GetCell(6).CellStyle.GetDataFormatString());
+                Assert.Equal(sheet.GetRow(2).GetCell(6).CellStyle.Index, row.GetCell(6).CellStyle.Index);
             }
             Assert.Empty(Texts(sheet, 5));
+        }
+
+        [Fact]
+        public void ExportReportWritesEveryTemplateAndKeepsGapsNumbersAndFooters() {
+            string first = ExcelHelperExTests.Book(dir + "a.xls",
+                new object[] { "$product$", null, "$qty$" },
+                new object[] { "Total", 1, "#sum(Amount)#", "#count# Lines" });
+            string second = ExcelHelperExTests.Book(dir + "b.xls", new object[] { "$product$" });
+            var templates = new Dictionary<string, DataConfigOfReport> {
+                { first, new DataConfigOfReport { FileName = "a" } },
+                { second, new DataConfigOfReport { FileName = "b" } }
+            };
+            Assert.Equal(@"|\rep\a.xls|\rep\b.xls", ReportHelper.ExportReport(Data(2), "order", templates, "rep", dir));
+            ISheet sheet = Read(dir + "rep/a.xls").GetSheetAt(0);
+            Assert.Equal(new[] { "p1", "1" }, Texts(sheet, 0));
+            Assert.Equal(2, sheet.GetRow(1).GetCell(2).NumericCellValue);
+            Assert.Equal(new[] { "Total", "1", "4.5", "2 Lines" }, Texts(sheet, 2));
+            Assert.Equal(new[] { "p2" }, Texts(Read(dir + "rep/b.xls").GetSheetAt(0), 1));
         }
 
         [Fact]

@@ -121,6 +121,10 @@ namespace DotNet.Framework.Common
                 //记录Excel有多少列
                 int cellCounts = headerRow.LastCellNum;
 
+                // The table column of each sheet column; a header cell skipped by chkEmpty has none,
+                // and its data is not read.
+                DataColumn[] columns = new DataColumn[cellCounts];
+
                 //1.开始给DataTable添加标题名
                 for (int j = 0; j < cellCounts; ++j)
                 {
@@ -131,7 +135,7 @@ namespace DotNet.Framework.Common
                     {
                         // DataTable gives an empty name a generated one such as Column1, so blank
                         // header cells still take up a column.
-                        dt.Columns.Add("");
+                        columns[j] = dt.Columns.Add("");
                         continue;
                     }
                     //遇到空列跳过
@@ -140,16 +144,16 @@ namespace DotNet.Framework.Common
                         if (string.IsNullOrEmpty(cell.ToString()))
                         {
                             // With chkEmpty set, a header cell that exists but has no text adds no
-                            // column.
+                            // column, and the data under it is left out.
                             continue;
                         }
                     }
 
                     //防止表头有重复字段
                     if (!dt.Columns.Contains(cell.ToString().Trim().Replace("\n", "")))
-                        dt.Columns.Add(cell.ToString().Trim().Replace("\n", ""));
+                        columns[j] = dt.Columns.Add(cell.ToString().Trim().Replace("\n", ""));
                     else
-                        dt.Columns.Add(cell.ToString().Trim().Replace("\n", "") + StringHelper.Left(Guid.NewGuid().ToString(), 4));
+                        columns[j] = dt.Columns.Add(cell.ToString().Trim().Replace("\n", "") + StringHelper.Left(Guid.NewGuid().ToString(), 4));
                 }
 
                 //读取数据
@@ -188,15 +192,15 @@ namespace DotNet.Framework.Common
 
                         // Cells to the right of the header's column count are ignored. Reading
                         // starts at the row's first existing cell, so leading empty columns stay
-                        // unset.
-                        for (int j = row.FirstCellNum; j < cellCounts; ++j)
+                        // unset; a row with no cells (FirstCellNum -1) starts at 0.
+                        for (int j = Math.Max((int)row.FirstCellNum, 0); j < cellCounts; ++j)
                         {
                             // With chkEmpty set, the row is kept only when its first existing cell
                             // has text. Here blankRow being false means the row is dropped.
                             if (chkEmpty)
                             {
                                 //判断的是每行的第一列，有没有数据。
-                                if ((j == row.FirstCellNum))
+                                if ((j == Math.Max((int)row.FirstCellNum, 0)))
                                 {
                                     if (row.GetCell(j) == null)
                                     {
@@ -215,7 +219,7 @@ namespace DotNet.Framework.Common
 
 
                             // 怕出现cell是none的时候,把整个row读没了.
-                            if (cell != null)
+                            if (cell != null && columns[j] != null)
                             {
                                 object tempCellValue = null;
                                 //. xls
@@ -234,7 +238,7 @@ namespace DotNet.Framework.Common
                                 // The extension match is case-sensitive. For any extension other
                                 // than ".xls" or ".xlsx" the value stays null and an empty string
                                 // is stored.
-                                dataRow[j] = (tempCellValue == null ? string.Empty : tempCellValue.ToString().Trim());
+                                dataRow[columns[j]] = (tempCellValue == null ? string.Empty : tempCellValue.ToString().Trim());
                             }
                         }
 
@@ -451,7 +455,8 @@ namespace DotNet.Framework.Common
             }
             
             ////设置插入位置的行
-            HSSFRow 被插入的行 = (HSSFRow)sheet.GetRow(插入行);
+            // A position that held no row before the shift has none after it, so one is created.
+            HSSFRow 被插入的行 = (HSSFRow)(sheet.GetRow(插入行) ?? sheet.CreateRow(插入行));
             HSSFCell thisCell = null, removeCell=null ;
             //设置cell的style
             for (int i = 源格式行.FirstCellNum; i < 源格式行.LastCellNum; i++)
