@@ -97,7 +97,7 @@ namespace DotNet.Framework.Common.Tests {
             Assert.Equal("head", report.Header.Name);
             Assert.Equal("OrderNo", report.Header.Items[1].Data);
             Assert.Equal("lines", report.Body.Name);
-            Assert.Equal(new[] { "product", "qty", "price", "day" }, report.Body.Items.ConvertAll(c => c.Name));
+            Assert.Equal(new[] { "product", "qty", "price", "day", "Amount" }, report.Body.Items.ConvertAll(c => c.Name));
             Assert.Throws<Exception>(() => ReportSettingUtil.GetReport("invoice"));
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Data;
 
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Web;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.UserModel;
@@ -52,8 +53,8 @@ namespace DotNet.Framework.Common
 
         /// <summary>
         /// Fills each template with its DataConfigOfReport and saves it under forderPath +
-        /// forderName; success returns "|" followed by the path relative to forderPath, failure
-        /// returns a message.
+        /// forderName; success returns "|" followed by the path relative to forderPath for each
+        /// template, failure returns a message.
         /// </summary>
         public static string ExportReport(DataSet dataSource, string reportName, Dictionary<string, DataConfigOfReport> templeteFilles, string forderName, string forderPath)
         {
@@ -80,6 +81,7 @@ namespace DotNet.Framework.Common
             {
                 newForderName += "\\";
             }
+            string filePaths = string.Empty;
             foreach (string templeteFile in templeteFilles.Keys)
             {
                 dataconfig = templeteFilles[templeteFile];
@@ -143,10 +145,10 @@ namespace DotNet.Framework.Common
                             { continue; }
                             for (int i = 0; i < orowd.LastCellNum; i++)
                             {
-                                if(orowd.GetCell(i) == null)
+                                // Only text cells can hold placeholders; numbers, formulas and
+                                // other cells are left as they are.
+                                if(orowd.GetCell(i) == null || orowd.GetCell(i).CellType != CellType.String)
                                 { continue; }
-                                // Cells are read as strings, so template cells are expected to
-                                // hold text.
                                 string cellStr = orowd.GetCell(i).StringCellValue;
                                 if (string.IsNullOrWhiteSpace(cellStr))
                                 { continue; }
@@ -161,14 +163,12 @@ namespace DotNet.Framework.Common
                                     {
                                         string temp = m.Value;
 
-                                        // The cell text is lowercased before matching, so the
-                                        // column name passed to GetSumValue is always lowercase.
-                                        string bodyColumn = temp.ToLower().Replace("#sum(", string.Empty).Replace(")#", string.Empty);
+                                        // The column name is looked up as written, like a $column$
+                                        // placeholder.
+                                        string bodyColumn = temp.Replace("#sum(", string.Empty).Replace(")#", string.Empty);
                                         string value = GetSumValue(dataSource, report, bodyColumn, currRowIndex, dataconfig.SheetSize);
 
-                                        // This lowercases the whole cell text, and every later
-                                        // substitution on this cell sees the lowercase form.
-                                        sourceStr = sourceStr.ToLower().Replace(temp, value);
+                                        sourceStr = sourceStr.Replace(temp, value);
                                     }
                                     // A result that cannot be turned into a number is written as
                                     // 0.
@@ -184,7 +184,7 @@ namespace DotNet.Framework.Common
                                     {
                                         string value = GetCount(dataSource, report, currRowIndex, dataconfig.SheetSize);
 
-                                        sourceStr = sourceStr.ToLower().Replace("#count#", value);
+                                        sourceStr = sourceStr.Replace("#count#", value);
                                     }
                                     newSheet.GetRow(rowindex).GetCell(i).SetCellValue(Compute(isCal, sourceStr));
                                 }
@@ -197,7 +197,7 @@ namespace DotNet.Framework.Common
                                     foreach (Match m in mdate)
                                     {
                                         string value = DateTime.Now.ToString("yyyy-MM-dd");
-                                        sourceStr = sourceStr.ToLower().Replace("#date#", value);
+                                        sourceStr = sourceStr.Replace("#date#", value);
                                     }
                                     newSheet.GetRow(rowindex).GetCell(i).SetCellValue(sourceStr);
                                 } 
@@ -291,13 +291,19 @@ namespace DotNet.Framework.Common
                                     rowNum++;
                                     // Copies are appended below the block, and rowNum keeps
                                     // growing across data rows, so each copy lands under the
-                                    // previous one.
+                                    // previous one; rows below the block (a footer) move down
+                                    // to make room.
+                                    if (cutEnd + rowNum <= newSheet.LastRowNum)
+                                    {
+                                        newSheet.ShiftRows(cutEnd + rowNum, newSheet.LastRowNum, 1);
+                                    }
                                     IRow row = newSheet.CreateRow(cutEnd + rowNum);
                                     for (int n = 0; n < newSheet.GetRow(startRow).Cells.Count; n++)
                                     {
-                                        // Template cells are copied as plain text; their number
-                                        // formats and styles are not carried over.
-                                        row.CreateCell(n).SetCellValue(newSheet.GetRow(startRow).Cells[n].ToString());
+                                        // Template cells are copied as plain text into their own
+                                        // columns; their number formats and styles are not carried
+                                        // over.
+                                        row.CreateCell(newSheet.GetRow(startRow).Cells[n].ColumnIndex).SetCellValue(newSheet.GetRow(startRow).Cells[n].ToString());
                                     }
 
                                     if (row == null) { startRow++; continue; }
@@ -326,7 +332,7 @@ namespace DotNet.Framework.Common
             
                                                     // Each occurrence takes the next number, so the
                                                     // counter advances once per match.
-                                                    sourceStr = sourceStr.ToLower().Replace("$rowindex$", programmerNo.ToString());
+                                                    sourceStr = sourceStr.Replace("$rowindex$", programmerNo.ToString());
                                                     programmerNo++;
                                                 }
                                                 if (hasFlag)
@@ -410,7 +416,6 @@ namespace DotNet.Framework.Common
 
 
                         workbook.Write(ms);
-                        workbook.Write(ms);
                         ms.Flush();
                         ms.Position = 0;
 
@@ -426,12 +431,12 @@ namespace DotNet.Framework.Common
                         }
 
 
-                        return "|" + filePath;
+                        filePaths += "|" + filePath;
                     }
                 }
             }
 
-            return "系统繁忙，单证生成错误！";
+            return filePaths.Length > 0 ? filePaths : "系统繁忙，单证生成错误！";
         }
 
         #region 从配置报表中获取要导出的数据
@@ -601,14 +606,25 @@ namespace DotNet.Framework.Common
         }
 
         /// <summary>
+        /// The date style made for each workbook, so every date cell shares one style.
+        /// </summary>
+        private static ConditionalWeakTable<HSSFWorkbook, ICellStyle> dateStyles = new ConditionalWeakTable<HSSFWorkbook, ICellStyle>();
+
+        /// <summary>
         /// 设置Date类型显示格式
         /// </summary>
         /// <param name="workbook"></param>
         private static ICellStyle SetDateStyle(HSSFWorkbook workbook)
         {
-            ICellStyle sDetailstyle1 = workbook.CreateCellStyle();
+            ICellStyle sDetailstyle1;
+            if (dateStyles.TryGetValue(workbook, out sDetailstyle1))
+            {
+                return sDetailstyle1;
+            }
+            sDetailstyle1 = workbook.CreateCellStyle();
             IDataFormat df1 = workbook.CreateDataFormat();
             sDetailstyle1.DataFormat = df1.GetFormat("yyyy-MM-dd");
+            dateStyles.Add(workbook, sDetailstyle1);
 
             return sDetailstyle1;
          }
@@ -648,8 +664,8 @@ namespace DotNet.Framework.Common
                 case "System.Int32":
                 case "System.Int64":
                 case "System.Byte":
-                    int intV = 0;
-                    int.TryParse(strValue, out intV);
+                    long intV = 0;
+                    long.TryParse(strValue, out intV);
                     cell.SetCellValue(intV);
                     break;
 
