@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,7 +35,16 @@ namespace DotNet.Framework.Common.Tests {
     public class DataHelperTests {
         [Fact]
         public void ParseNumSplitsTheLeadingNumberFromTheRest() {
-            DataHelper.ParseNum("12.5kg", out decimal? num, out string rest);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            decimal? num;
+            string rest;
+            try {
+                // A culture whose decimal separator is a comma.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                DataHelper.ParseNum("12.5kg", out num, out rest);
+            } finally {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             Assert.Equal(12.5m, num);
             Assert.Equal("kg", rest);
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Web.UI.WebControls;
 using Xunit;
@@ -39,6 +40,21 @@ namespace DotNet.Framework.Common.Tests {
             } finally {
                 File.WriteAllText(path, text);
             }
+        }
+
+        [Fact]
+        public void AFrameworkFileThatFailedToLoadIsLoadedOnTheNextCall() {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "framework.xml");
+            // As on first use: nothing loaded from the framework file yet.
+            typeof(SettingHelper).Assembly.GetType("DotNet.Framework.Common.FrameworkConfig")
+                .GetField("dicSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            File.Move(path, path + ".away");
+            try {
+                Assert.ThrowsAny<IOException>(() => SettingHelper.GetValueBy<int>("pageSize"));
+            } finally {
+                File.Move(path + ".away", path);
+            }
+            Assert.Equal(20, SettingHelper.GetValueBy<int>("pageSize"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace DotNet.Framework.Common {
@@ -12,7 +13,8 @@ namespace DotNet.Framework.Common {
 
         /// <summary>
         /// Any direction other than "left" leaves num null and leftStr empty. For "12.5kg", num is
-        /// 12.5 and leftStr is "kg"; input such as "1.2.3" makes ToDecimal throw FormatException.
+        /// 12.5 and leftStr is "kg", whatever the culture; input such as "1.2.3" makes ToDecimal
+        /// throw FormatException.
         /// </summary>
         public static void ParseNum(string direction, string strValue, out decimal? num, out string leftStr) {
             num = null;
@@ -28,7 +30,7 @@ namespace DotNet.Framework.Common {
                 if(numIndex == 0)
                     leftStr = strValue;
                 else {
-                    num = Convert.ToDecimal(StringHelper.Left(strValue, numIndex));
+                    num = Convert.ToDecimal(StringHelper.Left(strValue, numIndex), CultureInfo.InvariantCulture);
                     leftStr = StringHelper.Right(strValue, strValue.Length - numIndex);
                 }
             }

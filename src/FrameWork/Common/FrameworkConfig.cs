@@ -34,10 +34,9 @@ namespace DotNet.Framework.Common {
             if(dicSettings == null) {
                 lock(synsObj) {
                     if(dicSettings == null) {
-                        // The dictionary is assigned before it is filled, so a thread outside the
-                        // lock can see it part-filled; a failed load also leaves it partial for
-                        // good.
-                        dicSettings = new Dictionary<string, string>();
+                        // The dictionary is filled before it is assigned, so no thread sees it
+                        // part-filled, and a failed load leaves it null to be tried again.
+                        Dictionary<string, string> settings = new Dictionary<string, string>();
                         XmlDocument doc = ConfigLoader.Load(_SettingsConfigPath);
 
                         XmlNodeList nodes = doc.SelectNodes("/Settings/setting");
@@ -46,8 +45,9 @@ namespace DotNet.Framework.Common {
                             // and a duplicate key throws ArgumentException from Add.
                             string key = node.Attributes["key"].Value;
                             string value = node.Attributes["value"].Value;
-                            dicSettings.Add(key, value);
+                            settings.Add(key, value);
                         }
+                        dicSettings = settings;
                     }
                 }
             }

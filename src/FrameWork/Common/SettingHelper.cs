@@ -225,7 +225,7 @@ namespace DotNet.Framework.Common
             {
                 string MNName = mainNode.Attributes["name"].Value;
                 if (string.IsNullOrWhiteSpace(MNName)) continue;
-                if (dicRst.ContainsKey(MNName) || !mainNode.HasChildNodes) continue;
+                if (dicRst.ContainsKey(MNName.ToLower()) || !mainNode.HasChildNodes) continue;
                 // Group names are stored in lower case, which is why every lookup lowercases the
                 // name first.
                 MNName = MNName.ToLower();
@@ -235,6 +235,8 @@ namespace DotNet.Framework.Common
                 // shown by name, and the first of a repeated value wins.
                 foreach (XmlNode mainSonNode in mainNode.ChildNodes)
                 {
+                    // Comments and other non-element nodes carry no option.
+                    if (mainSonNode.NodeType != XmlNodeType.Element) continue;
                     string value = mainSonNode.Attributes["value"].Value;
                     string name = mainSonNode.Attributes["name"].Value;
 
