@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
@@ -86,10 +87,13 @@ namespace DotNet.Framework.Common.Tests {
             Assert.False(Directory.Exists(Path.Combine(server.Root, "m")));
 
             File.WriteAllText(Path.Combine(server.Root, "r.txt"), "r");
-            ftp.Rename(@"some\folder\r.txt", "s.txt");
-            Assert.True(File.Exists(Path.Combine(server.Root, "s.txt")));
-            ftp.Rename("r.txt", "t.txt");
-            Assert.False(File.Exists(Path.Combine(server.Root, "t.txt")));
+            Directory.CreateDirectory(Path.Combine(server.Root, "sub"));
+            File.WriteAllText(Path.Combine(server.Root, "sub", "r.txt"), "in sub");
+            ftp.Rename(@"sub\r.txt", "s.txt");
+            Assert.Equal("in sub", File.ReadAllText(Path.Combine(server.Root, "sub", "s.txt")));
+            ftp.Rename("r.txt", "s.txt");
+            Assert.Equal("r", File.ReadAllText(Path.Combine(server.Root, "s.txt")));
+            Assert.ThrowsAny<WebException>(() => ftp.Rename("r.txt", "t.txt"));
 
             ftp.DeleteFileName("s.txt");
             Assert.False(File.Exists(Path.Combine(server.Root, "s.txt")));
@@ -101,11 +105,15 @@ namespace DotNet.Framework.Common.Tests {
         [Fact]
         public void CompressionPacksTheFolderContentsWithTheArchiver() {
             // The tests' settings name the archiver as ./winrar, the stand-in copied beside the tests.
-            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Directory.CreateDirectory(Path.Combine(dir, "in", "sub"));
             File.WriteAllText(Path.Combine(dir, "in", "a.txt"), "a");
             File.WriteAllText(Path.Combine(dir, "in", "sub", "b.txt"), "b");
             string archive = Path.Combine(dir, "out.rar");
+            // An archiver that cannot be run: the error of its start reaches the caller.
+            Environment.CurrentDirectory = dir;
+            File.WriteAllText(dir + "winrar", "");
+            Assert.Throws<Win32Exception>(() => CompressionHelper.Compression(Path.Combine(dir, "in"), archive));
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Assert.NotEqual("", CompressionHelper.Compression(Path.Combine(dir, "in"), archive));
             using(ZipArchive zip = ZipFile.OpenRead(archive)) {
                 Assert.Equal(new[] { "a.txt", "sub/b.txt" }, zip.Entries.Select(e => e.FullName).Where(n => !n.EndsWith("/")).OrderBy(n => n));

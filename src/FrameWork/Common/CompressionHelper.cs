@@ -22,7 +22,7 @@ namespace DotNet.Framework.Common
 
             if (!File.Exists(WinrarPath))
             {
-                File.Create(WinrarPath);
+                throw new FileNotFoundException("WinrarPath配置的文件不存在", WinrarPath);
             }
             // No folder means there is nothing to pack, so an empty string is returned.
             if (string.IsNullOrEmpty(directoryPath))
@@ -57,18 +57,25 @@ namespace DotNet.Framework.Common
             // the archive.
             psi.Arguments = string.Format("a -ep1 -r -k \"{0}\" \"{1}\"", safeFileName, safeDirectoryPath);
             Process p = null;
+            bool started = false;
             try
             {
                 p = new Process();
                 p.StartInfo = psi;
-                p.Start();
+                started = p.Start();
                 // Waits for the archiver to exit, so the archive is complete when this returns.
                 p.WaitForExit();
                 return "123";
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                p.Kill();
+                // An archiver that was started and still runs is stopped; the error goes to the
+                // caller.
+                if (started && !p.HasExited)
+                {
+                    p.Kill();
+                }
+                throw;
             }
             finally
             {
@@ -79,7 +86,6 @@ namespace DotNet.Framework.Common
                     p.Dispose();
                 }
             }
-            return string.Empty;
         }
     }
 }

@@ -42,10 +42,11 @@ namespace DotNet.Framework.Common {
         /// <returns>目录列表</returns>
         private string[] GetFileList(string path, string WRMethods) {
             StringBuilder result = new StringBuilder();
+            WebResponse response = null;
             try {
                 Connect(path);
                 reqFTP.Method = WRMethods;
-                WebResponse response = reqFTP.GetResponse();
+                response = reqFTP.GetResponse();
                 Stream ftpStream = response.GetResponseStream();
                 // An unreadable stream returns an empty array.
                 if(!ftpStream.CanRead) return new string[] { };
@@ -66,6 +67,9 @@ namespace DotNet.Framework.Common {
                 return result.ToString().Split('\n');
             } catch(Exception ex) {
                 throw ex;
+            } finally {
+                // Closing the response also closes its stream and the connection, on every return.
+                if(response != null) response.Close();
             }
         }
 
@@ -104,9 +108,9 @@ namespace DotNet.Framework.Common {
 
             //4、通过字节流把文件内容传输到ftp服务器
             try {
-                Stream requestStream = reqFTP.GetRequestStream();
-                requestStream.Write(byteArray, 0, byteArray.Length);
-                requestStream.Close();
+                using(Stream requestStream = reqFTP.GetRequestStream()) {
+                    requestStream.Write(byteArray, 0, byteArray.Length);
+                }
                 return true;
             } catch(Exception ex) {
                 throw ex;
@@ -170,6 +174,8 @@ namespace DotNet.Framework.Common {
         /// <param name="filePath">本地文件路径</param>
         /// <param name="fileName">本地文件名</param>
         public void Download(string ftpfilepath, string filePath, string fileName) {
+            FtpWebResponse response = null;
+            FileStream outputStream = null;
             try {
                 // Strips that literal prefix; filePath must end with a separator because it is
                 // concatenated directly.
@@ -182,7 +188,7 @@ namespace DotNet.Framework.Common {
                 Connect(url);
                 reqFTP.Credentials = new NetworkCredential(ftpUserID, ftpPassword);
 
-                FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
+                response = (FtpWebResponse)reqFTP.GetResponse();
                 Stream responseStream = response.GetResponseStream();
                 long cl = response.ContentLength;
                 int bufferSize = 2048;
@@ -191,7 +197,7 @@ namespace DotNet.Framework.Common {
 
                 readCount = responseStream.Read(buffer, 0, bufferSize);
                 // FileMode.Create overwrites any existing local file.
-                FileStream outputStream = new FileStream(newFileName, FileMode.Create);
+                outputStream = new FileStream(newFileName, FileMode.Create);
                 while(readCount > 0) {
                     outputStream.Write(buffer, 0, readCount);
                     readCount = responseStream.Read(buffer, 0, bufferSize);
@@ -201,6 +207,10 @@ namespace DotNet.Framework.Common {
                 response.Close();
             } catch(Exception ex) {
                 throw ex;
+            } finally {
+                // Released on failure too, so the local file is not left locked.
+                if(outputStream != null) outputStream.Close();
+                if(response != null) response.Close();
             }
         }
 
@@ -274,19 +284,16 @@ namespace DotNet.Framework.Common {
         /// </summary>
         public void Rename(string currentFilename, string newFilename) {
             try {
-                FileInfo fileInf = new FileInfo(currentFilename);
-                // Only the file name part of currentFilename is used, so the rename always happens
-                // in the server root.
-                string uri = "ftp://" + ftpServerIP + "/" + fileInf.Name;
+                // currentFilename is the path from the server root, with either separator.
+                string uri = "ftp://" + ftpServerIP + "/" + currentFilename.Replace(@"\", "/");
 
                 Connect(uri);
                 reqFTP.Method = "RENAME";
                 reqFTP.RenameTo = newFilename;
-                // Every failure is swallowed, so the caller cannot tell whether the rename
-                // happened.
                 FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
                 response.Close();
-            } catch(Exception) {
+            } catch(Exception ex) {
+                throw ex;
             }
         }
 
