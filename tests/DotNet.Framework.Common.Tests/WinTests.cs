@@ -112,7 +112,7 @@ namespace DotNet.Framework.Common.Tests {
         public void SendCommandIgnoresACommandOutsideItsRange() {
             var helper = new WinServiceHelper((ServiceController)null);
             helper.SendCommand(127);
-            helper.SendCommand(257);
+            helper.SendCommand(256);
             Assert.Throws<NullReferenceException>(() => helper.SendCommand(128));
         }
     }

@@ -14,22 +14,24 @@ namespace DotNet.FrameWork.Common.Win
         /// <returns></returns>
         public static string GetFileNameFromDialog(string title)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            ofd.Title = title;
-            // The filter string is display text and a pattern joined by a pipe. This shows every
-            // file.
-            ofd.Filter = "全部(*.*)|*.*";
-            // ShowDialog blocks until the user closes the dialog, so it must be called from a UI
-            // thread.
-            if (ofd.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog ofd = new OpenFileDialog())
             {
-                return ofd.FileName;
-            }
-            else
-            {
-                // Cancel returns an empty string instead of null, so callers should test for an
-                // empty result.
-                return "";
+                ofd.Title = title;
+                // The filter string is display text and a pattern joined by a pipe. This shows every
+                // file.
+                ofd.Filter = "全部(*.*)|*.*";
+                // ShowDialog blocks until the user closes the dialog, so it must be called from a UI
+                // thread.
+                if (ofd.ShowDialog() == DialogResult.OK)
+                {
+                    return ofd.FileName;
+                }
+                else
+                {
+                    // Cancel returns an empty string instead of null, so callers should test for an
+                    // empty result.
+                    return "";
+                }
             }
         }
 
@@ -41,18 +43,20 @@ namespace DotNet.FrameWork.Common.Win
         /// <returns></returns>
         public static string GetFileNameFromDialog(string title, string filter)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            ofd.Title = title;
-            // Filter must be in "label|pattern" pairs. A malformed string makes the Filter setter
-            // throw ArgumentException.
-            ofd.Filter = filter;
-            if (ofd.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog ofd = new OpenFileDialog())
             {
-                return ofd.FileName;
-            }
-            else
-            {
-                return "";
+                ofd.Title = title;
+                // Filter must be in "label|pattern" pairs. A malformed string makes the Filter setter
+                // throw ArgumentException.
+                ofd.Filter = filter;
+                if (ofd.ShowDialog() == DialogResult.OK)
+                {
+                    return ofd.FileName;
+                }
+                else
+                {
+                    return "";
+                }
             }
         }
 
@@ -63,20 +67,22 @@ namespace DotNet.FrameWork.Common.Win
         /// <returns></returns>
         public static string[] GetFileNamesFromDialog(string title)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            ofd.Title = title;
-            ofd.Filter = "全部(*.*)|*.*";
-            // Multiselect is what allows FileNames to hold more than one path.
-            ofd.Multiselect = true;
-            if (ofd.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog ofd = new OpenFileDialog())
             {
-                return ofd.FileNames;
-            }
-            else
-            {
-                // Cancel returns a one-element array holding an empty string, not an empty array.
-                // A Length check alone will not detect cancellation.
-                return new string[] { "" };
+                ofd.Title = title;
+                ofd.Filter = "全部(*.*)|*.*";
+                // Multiselect is what allows FileNames to hold more than one path.
+                ofd.Multiselect = true;
+                if (ofd.ShowDialog() == DialogResult.OK)
+                {
+                    return ofd.FileNames;
+                }
+                else
+                {
+                    // Cancel returns a one-element array holding an empty string, not an empty array.
+                    // A Length check alone will not detect cancellation.
+                    return new string[] { "" };
+                }
             }
         }
 
@@ -88,20 +94,22 @@ namespace DotNet.FrameWork.Common.Win
         /// <returns></returns>
         public static string[] GetFileNamesFromDialog(string title, string filter)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            ofd.Title = title;
-            ofd.Filter = filter;
-            ofd.Multiselect = true;
-            if (ofd.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog ofd = new OpenFileDialog())
             {
-                return ofd.FileNames;
-            }
-            else
-            {
+                ofd.Title = title;
+                ofd.Filter = filter;
+                ofd.Multiselect = true;
+                if (ofd.ShowDialog() == DialogResult.OK)
+                {
+                    return ofd.FileNames;
+                }
+                else
+                {
 
-                // Same cancel result as the single-filter overload, a one-element array holding an
-                // empty string.
-                return new string[] { "" };
+                    // Same cancel result as the single-filter overload, a one-element array holding an
+                    // empty string.
+                    return new string[] { "" };
+                }
             }
         }
 

@@ -90,13 +90,12 @@ namespace DotNet.FrameWork.Common.Win
         {
             try
             {
-                // CanStop is read before Refresh, so it may reflect the state when the controller
-                // was created or last refreshed.
+                // Refreshed first, so CanStop reflects the service as it is now.
+                _sc.Refresh();
                 if (!_sc.CanStop)
                 {
                     return false;
                 }
-                _sc.Refresh();
                 // A paused service can also be stopped, so both Running and Paused are accepted
                 // here.
                 if (_sc.Status == ServiceControllerStatus.Running || _sc.Status == ServiceControllerStatus.Paused)
@@ -132,12 +131,12 @@ namespace DotNet.FrameWork.Common.Win
             try
             {
                 // Services that do not accept pause and continue return false before any state
-                // check.
+                // check; the refresh comes first, so that answer is the current one.
+                _sc.Refresh();
                 if (!_sc.CanPauseAndContinue)
                 {
                     return false;
                 }
-                _sc.Refresh();
                 // Only a Running service can be paused; every other state returns false.
                 if (_sc.Status == ServiceControllerStatus.Running)
                 {
@@ -169,11 +168,11 @@ namespace DotNet.FrameWork.Common.Win
         {
             try
             {
+                _sc.Refresh();
                 if (!_sc.CanPauseAndContinue)
                 {
                     return false;
                 }
-                _sc.Refresh();
                 // Only a Paused service is resumed; a service that is already Running returns
                 // false.
                 if (_sc.Status == ServiceControllerStatus.Paused)
@@ -205,9 +204,9 @@ namespace DotNet.FrameWork.Common.Win
         {
             try
             {
-                // Commands below 128 or above 256 are dropped silently, with no exception and no
-                // signal to the caller.
-                if (command < 128 || command > 256)
+                // Custom commands run from 128 to 255; others are dropped silently, with no
+                // exception and no signal to the caller.
+                if (command < 128 || command > 255)
                 {
                     return;
                 }
