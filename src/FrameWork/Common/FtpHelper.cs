@@ -140,12 +140,13 @@ namespace DotNet.Framework.Common {
             byte[] buff = new byte[buffLength];
             // 打开一个文件流 (System.IO.FileStream) 去读上传的文件
             FileStream fs = fileInfo.OpenRead();
+            Stream strm = null;
             try {
                 StreamReader sr = new StreamReader(fs);
                 //从断点位置开始读取
                 fs.Seek(size, SeekOrigin.Begin);
                 // 把上传的文件写入流
-                Stream strm = reqFTP.GetRequestStream();
+                strm = reqFTP.GetRequestStream();
                 // 每次读文件流的2k
                 var contentLen = fs.Read(buff, 0, buffLength);//执行文件传输
                 // 流内容没有结束
@@ -164,6 +165,10 @@ namespace DotNet.Framework.Common {
             } catch(Exception ex) {
                 errorinfo = string.Format("因{0},无法完成上传", ex.Message);
                 return false;
+            } finally {
+                // Both streams are closed on failure too.
+                if(strm != null) strm.Close();
+                fs.Close();
             }
         }
 
