@@ -193,14 +193,15 @@ namespace DotNet.Framework.Common
                         // Cells to the right of the header's column count are ignored. Reading
                         // starts at the row's first existing cell, so leading empty columns stay
                         // unset; a row with no cells (FirstCellNum -1) starts at 0.
-                        for (int j = Math.Max((int)row.FirstCellNum, 0); j < cellCounts; ++j)
+                        int firstCell = Math.Max((int)row.FirstCellNum, 0);
+                        for (int j = firstCell; j < cellCounts; ++j)
                         {
                             // With chkEmpty set, the row is kept only when its first existing cell
                             // has text. Here blankRow being false means the row is dropped.
                             if (chkEmpty)
                             {
                                 //判断的是每行的第一列，有没有数据。
-                                if ((j == Math.Max((int)row.FirstCellNum, 0)))
+                                if ((j == firstCell))
                                 {
                                     if (row.GetCell(j) == null)
                                     {
