@@ -8,11 +8,11 @@ namespace DotNet.Framework.Common {
         /// </summary>
         public static byte[] Compress(byte[] data) {
             MemoryStream stream = new MemoryStream();
-            GZipStream gipStream = new GZipStream(stream, CompressionMode.Compress, true);
-            gipStream.Write(data, 0, data.Length);
+            GZipStream gzipStream = new GZipStream(stream, CompressionMode.Compress, true);
+            gzipStream.Write(data, 0, data.Length);
             // The gzip trailer is written only on Close; leaveOpen=true keeps the MemoryStream
             // readable for ToArray.
-            gipStream.Close();
+            gzipStream.Close();
             return stream.ToArray();
         }
 
@@ -25,16 +25,15 @@ namespace DotNet.Framework.Common {
             stream.Write(data, 0, data.Length);
             // The position is reset so the decompressor reads from the first written byte.
             stream.Position = 0;
-            GZipStream gipStream = new GZipStream(stream, CompressionMode.Decompress, true);
+            GZipStream gzipStream = new GZipStream(stream, CompressionMode.Decompress, true);
             MemoryStream ms = new MemoryStream();
             byte[] buffer = new byte[64];
-            int read = -1;
-            read = gipStream.Read(buffer, 0, buffer.Length);
+            int read = gzipStream.Read(buffer, 0, buffer.Length);
             while(read > 0) {
                 ms.Write(buffer, 0, read);
-                read = gipStream.Read(buffer, 0, buffer.Length);
+                read = gzipStream.Read(buffer, 0, buffer.Length);
             }
-            gipStream.Close();
+            gzipStream.Close();
             return ms.ToArray();
         }
     }
