@@ -11,7 +11,7 @@ namespace DotNet.Framework.Common {
     internal class FrameworkConfig {
         #region 变量
         private static Dictionary<string, string> dicSettings;
-        private static object synsObj = new object();
+        private static object syncObj = new object();
         #endregion
 
         #region 获取配置文件中appSettings根节点中的值
@@ -32,7 +32,7 @@ namespace DotNet.Framework.Common {
             // Double-checked lock: the second null test stops a thread that waited on the lock
             // from loading again.
             if(dicSettings == null) {
-                lock(synsObj) {
+                lock(syncObj) {
                     if(dicSettings == null) {
                         // The dictionary is filled before it is assigned, so no thread sees it
                         // part-filled, and a failed load leaves it null to be tried again.
