@@ -229,7 +229,7 @@ namespace DotNet.Framework.Common
         /// A fixed cache key shared across the application; it must differ from the report cache
         /// key.
         /// </summary>
-        private readonly static string CACHE_REPORT_NAME = "JIT_PRINT_KEY_CACHE";
+        private readonly static string CACHE_PRINT_NAME = "JIT_PRINT_KEY_CACHE";
 
         public static PS_Info GetReport(string reportName)
         {
@@ -241,15 +241,14 @@ namespace DotNet.Framework.Common
             }
             #endregion
 
-            PrintSettings settings = new PrintSettings();
-            // TryGet overwrites the new instance created above, so that instance is never used.
-            if(!CacheHelper.TryGet(CACHE_REPORT_NAME, out settings))
+            PrintSettings settings;
+            if(!CacheHelper.TryGet(CACHE_PRINT_NAME, out settings))
             {
                 settings = XmlSerializerHelper.FromXmlFile<PrintSettings>(_SettingsConfigPath);
                 // The file dependency drops the cache entry when the XML changes, and
                 // DateTime.MaxValue means no time-based expiry; the next call then reloads the
                 // file.
-                CacheHelper.Insert(CACHE_REPORT_NAME, settings, new CacheDependency(_SettingsConfigPath), DateTime.MaxValue, CacheItemPriority.Normal, null);
+                CacheHelper.Insert(CACHE_PRINT_NAME, settings, new CacheDependency(_SettingsConfigPath), DateTime.MaxValue, CacheItemPriority.Normal, null);
             }
             // If the file has no PS elements, Items may be null and this loop throws.
             foreach(var item in settings.Items)

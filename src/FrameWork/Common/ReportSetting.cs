@@ -118,7 +118,7 @@ namespace DotNet.Framework.Common {
         /// to the not-found exception.
         /// </summary>
         public static Report GetReport(string reportName) {
-            ReportSettings settings = new ReportSettings();
+            ReportSettings settings;
             if(!CacheHelper.TryGet(CACHE_REPORT_NAME, out settings)) {
                 settings = XmlSerializerHelper.FromXmlFile<ReportSettings>(_SettingsConfigPath);
                 // The file dependency evicts the entry when the XML changes; the next call reloads
