@@ -19,7 +19,7 @@ namespace DotNet.Framework.Common
         /// 读取Excel的内容，并把内容返回成DataTable
         /// </summary>
         /// <param name="strFileName">文件物理绝对路径</param>
-        /// <param name="startcolumnName">开始读取的列号</param>
+        /// <param name="startColumnName">开始读取的列号</param>
         /// <param name="intervalNum">读取数据的间隔：每隔几行读取一行数据</param>
         /// <returns></returns>
         public static DataTable Import(string strFileName, bool chkEmpty, int sheetIndex, string startColumnName, int intervalNum)
@@ -31,9 +31,6 @@ namespace DotNet.Framework.Common
                 // handle both null and empty results.
                 return null;
             }
-
-            //用于记录行数
-            int currentRowIndex = 0;
 
             // The file is opened here only to locate the marker row. The overload called below
             // opens it again to read the data.
@@ -71,16 +68,10 @@ namespace DotNet.Framework.Common
                         //判断是否是对应的开始列
                         if (tempcell.ToString().ToLower() == startColumnName.ToLower())
                         {
-                            //当前行号加
-                            currentRowIndex += intervalNum;
-
                             //读取这个文件
                             return Import(strFileName, chkEmpty, sheetIndex, tempcell.RowIndex, tempcell.RowIndex + intervalNum);
                         }
                     }
-
-                    //当前行号加
-                    currentRowIndex++;
                 }
             }
 
@@ -113,7 +104,6 @@ namespace DotNet.Framework.Common
                 if (st == null) return dt;
 
                 //取得标题
-                IEnumerator rowEnum = st.GetRowEnumerator();
                 // The header row must exist in the sheet, because its LastCellNum sets how many
                 // columns every data row reads.
                 IRow headerRow = st.GetRow(headRowIndex);
@@ -159,13 +149,6 @@ namespace DotNet.Framework.Common
                 //读取数据
                 //1.判断是否为空行
                 bool blankRow = true;
-
-                int rowIdx = headRowIndex + 1;
-
-                if (rowIdx == 0)
-                {
-                    rowIdx = st.FirstRowNum + 1;
-                }
 
                 //值为.xls 或者.xlsx
                 string tempType = Path.GetExtension(strFileName);
@@ -307,12 +290,6 @@ namespace DotNet.Framework.Common
                 for (int i = 0; i < rowsIndexes.Count; i++)
                 {
                     dr = result.NewRow();
-
-                    //row置为null
-                    row = null;
-                    //cell置为null
-                    cell = null;
-
 
                     //拿当前的行号
                     row = st.GetRow(rowsIndexes[i]);
