@@ -148,7 +148,7 @@ namespace DotNet.Framework.Common
 
                 //读取数据
                 //1.判断是否为空行
-                bool blankRow = true;
+                bool keepRow = true;
 
                 //值为.xls 或者.xlsx
                 string tempType = Path.GetExtension(strFileName);
@@ -162,7 +162,7 @@ namespace DotNet.Framework.Common
                 {
                     ICell cell = null;  //防止在遇到空列的时候，导至串行。
                     {
-                        blankRow = true;
+                        keepRow = true;
 
                         IRow row = st.GetRow(i);
 
@@ -180,7 +180,7 @@ namespace DotNet.Framework.Common
                         for (int j = firstCell; j < cellCounts; ++j)
                         {
                             // With chkEmpty set, the row is kept only when its first existing cell
-                            // has text. Here blankRow being false means the row is dropped.
+                            // has text.
                             if (chkEmpty)
                             {
                                 //判断的是每行的第一列，有没有数据。
@@ -188,12 +188,12 @@ namespace DotNet.Framework.Common
                                 {
                                     if (row.GetCell(j) == null)
                                     {
-                                        blankRow = false;
+                                        keepRow = false;
                                         break;
                                     }
                                     if (row.GetCell(j) == null || string.IsNullOrEmpty(row.GetCell(j).ToString()))
                                     {
-                                        blankRow = false;
+                                        keepRow = false;
                                         break;
                                     }
                                 }
@@ -227,7 +227,7 @@ namespace DotNet.Framework.Common
                         }
 
                         // 判断空行,并不新写行.
-                        if (blankRow)
+                        if (keepRow)
                         {
                             dt.Rows.Add(dataRow);
                         }
@@ -435,7 +435,7 @@ namespace DotNet.Framework.Common
             ////设置插入位置的行
             // A position that held no row before the shift has none after it, so one is created.
             HSSFRow 被插入的行 = (HSSFRow)(sheet.GetRow(插入行) ?? sheet.CreateRow(插入行));
-            HSSFCell thisCell = null, removeCell=null ;
+            HSSFCell thisCell = null, insertCell=null ;
             //设置cell的style
             for (int i = 源格式行.FirstCellNum; i < 源格式行.LastCellNum; i++)
             {
@@ -446,12 +446,12 @@ namespace DotNet.Framework.Common
                 }
                 // CreateCell replaces any cell already at this position, so the insert row ends up
                 // with the template's style in every column the template defines.
-                removeCell = (HSSFCell)被插入的行.CreateCell(i);
+                insertCell = (HSSFCell)被插入的行.CreateCell(i);
 
                 //设置cell样式
-                removeCell.CellStyle = thisCell.CellStyle;
+                insertCell.CellStyle = thisCell.CellStyle;
                 //设置cell内容的格式
-                removeCell.SetCellType(thisCell.CellType);
+                insertCell.SetCellType(thisCell.CellType);
 
 
             }
