@@ -90,7 +90,7 @@ namespace DotNet.Framework.Common
                     HSSFWorkbook workbook = new HSSFWorkbook(fs);
 
                     bool isNewPage = false;
-                    int currRowIndex = 0;
+                    int currPageIndex = 0;
 
                     ISheet currSheet = null;
 
@@ -108,10 +108,10 @@ namespace DotNet.Framework.Common
                     }
                     
                     //分页取出ds内容，拼装excel sheet
-                    for (int num = 0; num < sheetNo + currRowIndex; num++)
+                    for (int num = 0; num < sheetNo + currPageIndex; num++)
                     {
                         // After a page fills up, num is stepped back so the same template sheet
-                        // runs again, and currRowIndex keeps the page number instead of resetting.
+                        // runs again, and currPageIndex keeps the page number instead of resetting.
                         if (num != 0 && isNewPage)
                         {
                             num--;
@@ -119,7 +119,7 @@ namespace DotNet.Framework.Common
                         else
                         {
                             currSheet = workbook.GetSheetAt(num);
-                            currRowIndex = 0;
+                            currPageIndex = 0;
                         }
 
                         ISheet newSheet;
@@ -140,16 +140,16 @@ namespace DotNet.Framework.Common
                         int cutEnd = -1;
                         for (int rowindex = 0; rowindex <= newSheet.LastRowNum; rowindex++)
                         {
-                            IRow orowd = newSheet.GetRow(rowindex);
-                            if (orowd == null)
+                            IRow sheetRow = newSheet.GetRow(rowindex);
+                            if (sheetRow == null)
                             { continue; }
-                            for (int i = 0; i < orowd.LastCellNum; i++)
+                            for (int i = 0; i < sheetRow.LastCellNum; i++)
                             {
                                 // Only text cells can hold placeholders; numbers, formulas and
                                 // other cells are left as they are.
-                                if(orowd.GetCell(i) == null || orowd.GetCell(i).CellType != CellType.String)
+                                if(sheetRow.GetCell(i) == null || sheetRow.GetCell(i).CellType != CellType.String)
                                 { continue; }
-                                string cellStr = orowd.GetCell(i).StringCellValue;
+                                string cellStr = sheetRow.GetCell(i).StringCellValue;
                                 if (string.IsNullOrWhiteSpace(cellStr))
                                 { continue; }
 
@@ -166,7 +166,7 @@ namespace DotNet.Framework.Common
                                         // The column name is looked up as written, like a $column$
                                         // placeholder.
                                         string bodyColumn = temp.Replace("#sum(", string.Empty).Replace(")#", string.Empty);
-                                        string value = GetSumValue(dataSource, report, bodyColumn, currRowIndex, dataconfig.SheetSize);
+                                        string value = GetSumValue(dataSource, report, bodyColumn, currPageIndex, dataconfig.SheetSize);
 
                                         sourceStr = sourceStr.Replace(temp, value);
                                     }
@@ -182,7 +182,7 @@ namespace DotNet.Framework.Common
                                 {
                                     foreach (Match m in mc)
                                     {
-                                        string value = GetCount(dataSource, report, currRowIndex, dataconfig.SheetSize);
+                                        string value = GetCount(dataSource, report, currPageIndex, dataconfig.SheetSize);
 
                                         sourceStr = sourceStr.Replace("#count#", value);
                                     }
@@ -237,7 +237,7 @@ namespace DotNet.Framework.Common
                         }
                         isNewPage = false;
                         int rowNum = 0;
-                        int programmerNo = 1;
+                        int rowIndexNo = 1;
 
                         if (cutEnd > -1)
                         {
@@ -247,7 +247,7 @@ namespace DotNet.Framework.Common
                             int sizeNum = 0;
                             // Starts at the first data row of the current page; for example, page
                             // 2 with SheetSize 20 starts at row 40.
-                            for (int i = currRowIndex * dataconfig.SheetSize; i < rowCount; i++)
+                            for (int i = currPageIndex * dataconfig.SheetSize; i < rowCount; i++)
                             {
                                 isNewPage = false;
                                 if (dataconfig.SheetSize > 0)
@@ -257,7 +257,7 @@ namespace DotNet.Framework.Common
                                     // template on a fresh clone.
                                     if (sizeNum >= dataconfig.SheetSize)
                                     {
-                                        currRowIndex++;
+                                        currPageIndex++;
                                         isNewPage = true;
                                         break;
                                     }
@@ -332,8 +332,8 @@ namespace DotNet.Framework.Common
             
                                                     // Each occurrence takes the next number, so the
                                                     // counter advances once per match.
-                                                    sourceStr = sourceStr.Replace("$rowindex$", programmerNo.ToString());
-                                                    programmerNo++;
+                                                    sourceStr = sourceStr.Replace("$rowindex$", rowIndexNo.ToString());
+                                                    rowIndexNo++;
                                                 }
                                                 if (hasFlag)
                                                 {
@@ -362,7 +362,7 @@ namespace DotNet.Framework.Common
                                                 // The data row is the page offset plus sizeNum-1,
                                                 // because sizeNum has already been incremented; page
                                                 // 1, SheetSize 20, sizeNum 3 gives row 22.
-                                                string bodyValue = GetBodyValue(dataSource, report, bodyColumn, currRowIndex * dataconfig.SheetSize + sizeNum - 1, ref columnType, isBlankRow);
+                                                string bodyValue = GetBodyValue(dataSource, report, bodyColumn, currPageIndex * dataconfig.SheetSize + sizeNum - 1, ref columnType, isBlankRow);
 
                                                 sourceStr = sourceStr.Replace(temp, bodyValue);
                                             }
@@ -616,17 +616,17 @@ namespace DotNet.Framework.Common
         /// <param name="workbook"></param>
         private static ICellStyle SetDateStyle(HSSFWorkbook workbook)
         {
-            ICellStyle sDetailstyle1;
-            if (dateStyles.TryGetValue(workbook, out sDetailstyle1))
+            ICellStyle dateStyle;
+            if (dateStyles.TryGetValue(workbook, out dateStyle))
             {
-                return sDetailstyle1;
+                return dateStyle;
             }
-            sDetailstyle1 = workbook.CreateCellStyle();
-            IDataFormat df1 = workbook.CreateDataFormat();
-            sDetailstyle1.DataFormat = df1.GetFormat("yyyy-MM-dd");
-            dateStyles.Add(workbook, sDetailstyle1);
+            dateStyle = workbook.CreateCellStyle();
+            IDataFormat dataFormat = workbook.CreateDataFormat();
+            dateStyle.DataFormat = dataFormat.GetFormat("yyyy-MM-dd");
+            dateStyles.Add(workbook, dateStyle);
 
-            return sDetailstyle1;
+            return dateStyle;
          }
         /// <summary>
         /// Values that cannot be parsed become false or 0; dates that cannot be parsed, null values
@@ -641,12 +641,12 @@ namespace DotNet.Framework.Common
                     break;
 
                 case "System.DateTime": //日期类型 
-                    ICellStyle sDetailstyle1 = SetDateStyle(workBook);
+                    ICellStyle dateStyle = SetDateStyle(workBook);
                     DateTime? dateV = ConvertUtil.ToType<DateTime?>(strValue, null);
                     if (dateV != null)
                     {
                         cell.SetCellValue(dateV.Value);
-                        cell.CellStyle = sDetailstyle1;
+                        cell.CellStyle = dateStyle;
                     }
                     else
                     {
