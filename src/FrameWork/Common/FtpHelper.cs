@@ -142,7 +142,6 @@ namespace DotNet.Framework.Common {
             FileStream fs = fileInfo.OpenRead();
             Stream strm = null;
             try {
-                StreamReader sr = new StreamReader(fs);
                 //从断点位置开始读取
                 fs.Seek(size, SeekOrigin.Begin);
                 // 把上传的文件写入流
@@ -195,7 +194,6 @@ namespace DotNet.Framework.Common {
 
                 response = (FtpWebResponse)reqFTP.GetResponse();
                 Stream responseStream = response.GetResponseStream();
-                long cl = response.ContentLength;
                 int bufferSize = 2048;
                 int readCount;
                 byte[] buffer = new byte[bufferSize];
