@@ -95,12 +95,12 @@ namespace DotNet.Framework.Common
             if (!String.IsNullOrEmpty(name))
             {
                 name = name.ToLower();
-                var dicProvice = GetMoreConfig(name, nodename);
-                if (dicProvice != null && dicProvice.Count > 0)
+                var dicOptions = GetMoreConfig(name, nodename);
+                if (dicOptions != null && dicOptions.Count > 0)
                 {
-                    foreach (string k in dicProvice.Keys)
+                    foreach (string k in dicOptions.Keys)
                     {
-                        cbxlist.Items.Add(new System.Web.UI.WebControls.ListItem(dicProvice[k], k));
+                        cbxlist.Items.Add(new ListItem(dicOptions[k], k));
                     }
                 }
             }
@@ -125,12 +125,12 @@ namespace DotNet.Framework.Common
             if (!String.IsNullOrEmpty(name))
             {
                 name = name.ToLower();
-                var dicProvice = GetMoreConfig(name, nodename);
-                if (dicProvice != null && dicProvice.Count > 0)
+                var dicOptions = GetMoreConfig(name, nodename);
+                if (dicOptions != null && dicOptions.Count > 0)
                 {
-                    foreach (string k in dicProvice.Keys)
+                    foreach (string k in dicOptions.Keys)
                     {
-                        rblist.Items.Add(new ListItem(dicProvice[k], k));
+                        rblist.Items.Add(new ListItem(dicOptions[k], k));
                     }
                 }
             }
@@ -161,12 +161,12 @@ namespace DotNet.Framework.Common
             if (!String.IsNullOrEmpty(name))
             {
                 name = name.ToLower();
-                var dicProvice = GetMoreConfig(name, nodename);
-                if (dicProvice != null && dicProvice.Count > 0)
+                var dicOptions = GetMoreConfig(name, nodename);
+                if (dicOptions != null && dicOptions.Count > 0)
                 {
-                    foreach (string k in dicProvice.Keys)
+                    foreach (string k in dicOptions.Keys)
                     {
-                        ddl.Items.Add(new ListItem(dicProvice[k], k));
+                        ddl.Items.Add(new ListItem(dicOptions[k], k));
                     }
                 }
             }
